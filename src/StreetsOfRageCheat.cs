@@ -1,0 +1,7 @@
+/// <summary>
+/// Declares no members of its own, so everything comes from Cheat.
+/// </summary>
+public class StreetsOfRageCheat : Cheat
+{
+
+}
