@@ -321,16 +321,15 @@ public class DialogMultiplayer : BaseGameDialog
                 if (IsQuickJoin)
                 {
                     // Clearing IsQuickJoin after opening makes the next login without quick join
-                    // use the create/join dialog.
+                    // use the create/join dialog. The quick join keeps listening for its match.
                     this.GameManager.DIALOG_OPENER.OpenDialog(prefabDialogQuickJoinRoom, "OnlineHost:" + lr.accessCode);
                     IsQuickJoin = false;
                 }
                 else
                 {
                     this.GameManager.DIALOG_OPENER.OpenDialog(prefabDialogCreateJoin, "OnlineHost:" + lr.accessCode);
+                    MultiplayerManager.Instance.removeListener(new EventDelegate(OnMultiEvent));
                 }
-
-                MultiplayerManager.Instance.removeListener(new EventDelegate(OnMultiEvent));
             break;
 
 		case MultiEvent.LOGIN_FAILED:

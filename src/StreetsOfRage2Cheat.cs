@@ -110,7 +110,7 @@ public class StreetsOfRage2Cheat : Cheat
 				if (_shouldShowAds)
 				{
 					//CODE FOR SHOWING INTERSTITIAL
-					if (NetworkManager.Instance.IsConnect && !AccountManager.Instance.IsNoAdsVersion)
+					if (NetworkManager.Instance.IsConnect && !AccountManager.Instance.IsNoAdsVersion(GameConfigs.indexGame))
 					{
 						gameManager.PlayGameScene.InterruptGame();
 						// The handler clears itself before resuming, so a later dismissal does not

@@ -1,0 +1,12 @@
+public class DialogRewards : BaseGameDialog
+{
+    public void OnFirstCheatClicked()
+    {
+        gameManager.PlayGameScene.cheat.ApplyFirstCheat();
+    }
+
+    public void OnSecondCheatClicked()
+    {
+        gameManager.PlayGameScene.cheat.ApplySecondCheat();
+    }
+}
