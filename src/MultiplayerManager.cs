@@ -87,6 +87,7 @@ public class MultiplayerManager : MonoBehaviour
     {
         Raise(MultiEvent.CONNECTING);
         client?.Close();
+        received = null;
         machine = result.machine;
         try
         {
