@@ -303,12 +303,14 @@ public class DialogMultiplayer : BaseGameDialog
 
 		case MultiEvent.CONNECTION_FAILED:
             gameManager.CreateConfirmationDialog(string.Empty,"Connection", MyLocalizationManager.LoadKey("_MESSAGE_CONNECTION_FAILED"));
+			IsQuickJoin = false;
 			MultiplayerManager.Instance.removeListener (new EventDelegate (OnMultiEvent));
             LoadingObject.SetActive(false);
 			break;
 
 		case MultiEvent.CONNECTION_LOST:
             gameManager.CreateConfirmationDialog(string.Empty,"Connection", MyLocalizationManager.LoadKey("_MESSAGE_CONNECTION_LOST"));
+			IsQuickJoin = false;
 			MultiplayerManager.Instance.removeListener (new EventDelegate (OnMultiEvent));
             LoadingObject.SetActive(false);
 			break;
@@ -337,6 +339,7 @@ public class DialogMultiplayer : BaseGameDialog
 			// The failure payload is used as a localization key; null falls back to the generic
 			// server error key.
 			gameManager.CreateConfirmationDialog(string.Empty,"Connection", MyLocalizationManager.LoadKey(data == null ? "_MESSAGE_MULTI_SERVER_ERROR" : data.ToString()));
+			IsQuickJoin = false;
 			MultiplayerManager.Instance.removeListener (new EventDelegate (OnMultiEvent));
                 break;
             		

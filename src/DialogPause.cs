@@ -67,7 +67,7 @@ public class DialogPause : BaseGameDialog
             allowShowAds = value;
             if (allowShowAds)
             {
-                _adManager.ShowLoadedBanner(AdsManager.NATIVE_ADS_PAUSE_MENU_INDEX);
+                ShowNativeBanner();
             }
         }
     }

@@ -104,12 +104,16 @@ public class MultiplayerTests : GameTest
 
         var server = new TcpListener(IPAddress.Loopback, sdk.machinePort = FreePort());
         server.Start();
-        dialog.OnCreateHostClicked();
+        dialog.OnQuickJoinClicked();
         server.AcceptTcpClient().Close();
         server.AcceptTcpClient().Close();
         WaitUntil(() => Top<DialogConfirmation>().content.text.Contains("lost"));
         Assert.Equal("The connection was lost.", Top<DialogConfirmation>().content.text);
         server.Stop();
+
+        dialog.OnCreateHostClicked();
+        WaitUntil(() => Top() is not DialogConfirmation);
+        Assert.Equal("DialogCreateJoin(Clone)", Top().gameObject.name);
     }
 
     [Fact]
