@@ -12,7 +12,7 @@ public class DialogMutiplayerTypeSelection : BaseGameDialog
     #region Private members
     private GameObject mCanvas;
 
-    public BaseGameDialog prefabDialogMultiplayerDorbetor;
+    public BaseGameDialog prefabDialogMultiplayer;
 
     public GameObject OnlineMulButton;
     public GameObject LocalMulButton;
@@ -42,7 +42,7 @@ public class DialogMutiplayerTypeSelection : BaseGameDialog
             return;
         }
 
-        this.GameManager.DIALOG_OPENER.OpenDialog(prefabDialogMultiplayerDorbetor, "ONLINE");
+        this.GameManager.DIALOG_OPENER.OpenDialog(prefabDialogMultiplayer, "ONLINE");
 
         // Releases the shared lock after 0.5 s so repeated taps cannot open several dialogs at
         // once.
@@ -59,7 +59,7 @@ public class DialogMutiplayerTypeSelection : BaseGameDialog
             return;
         }
 
-        this.GameManager.DIALOG_OPENER.OpenDialog(prefabDialogMultiplayerDorbetor, "LOCAL");
+        this.GameManager.DIALOG_OPENER.OpenDialog(prefabDialogMultiplayer, "LOCAL");
 
         gameManager.MainMenuScene.CallActionDelay(() =>
             {

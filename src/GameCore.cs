@@ -91,7 +91,7 @@ public static class GameCore
         DialogMutiplayerTypeSelection typeSelection = Dialog<DialogMutiplayerTypeSelection>("DialogMutiplayerTypeSelection", "_MULTI_TYPE_TITLE");
         typeSelection.OnlineMulButton = Button(typeSelection.gameObject, "OnlineMulButton", "_MULTI_TYPE_ONLINE");
         typeSelection.LocalMulButton = Button(typeSelection.gameObject, "LocalMulButton", "_MULTI_TYPE_LOCAL");
-        typeSelection.prefabDialogMultiplayerDorbetor = multiplayer;
+        typeSelection.prefabDialogMultiplayer = multiplayer;
 
         GameObject menu = Child(null, "MainMenu", false);
         game.MainMenuScene = menu.AddComponent<MainMenuScene>();
