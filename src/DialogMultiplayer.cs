@@ -104,7 +104,7 @@ public class DialogMultiplayer : BaseGameDialog
                 GameObject btn = null;
                 if (buttonList[i].BtnName == "BtnQuick")
                 {
-                    btn = QuickButton.transform.Find("BtnQuick").gameObject;;
+                    btn = QuickButton.transform.Find("BtnQuick").gameObject;
                 }
                 else if (buttonList[i].BtnName == "BtnCreate")
                 {
@@ -344,10 +344,10 @@ public class DialogMultiplayer : BaseGameDialog
                 break;
             		
             case MultiEvent.STATUS_CHANGED:
-			MultiplayerMSG.msg_system.MachineStatus lr2 = (MultiplayerMSG.msg_system.MachineStatus)data;
+			MultiplayerMSG.msg_system.MachineStatus machineStatus = (MultiplayerMSG.msg_system.MachineStatus)data;
 	                // Only MATCHING_SUC is handled; other statuses keep the listener and loading
 	                // indicator active.
-	                if(lr2.status == MultiplayerMSG.msg_system.MachineStatusCode.MATCHING_SUC){
+	                if(machineStatus.status == MultiplayerMSG.msg_system.MachineStatusCode.MATCHING_SUC){
                         LoadingObject.SetActive(false);
 	                    gameManager.ModePlay = GameManager.PlayingMode.Multiplayer_Online;
 				        MultiplayerManager.Instance.removeListener (new EventDelegate (OnMultiEvent));
